@@ -372,6 +372,14 @@ namespace NationalInstruments.LabVIEW.Express
             }
         }
 
+        /// <summary>
+        /// Returns the part of the text after its last dot, or the whole text when it has none.
+        /// </summary>
+        private static string DotSplit(string text)
+        {
+            return text.Substring(text.LastIndexOf('.') + 1);
+        }
+
         /// <inheritdoc />
         public override bool CanExecuteCommand(ICommandEx command, object sender, object commandParameter, DocumentEditSite editSite, ref bool handled)
         {
