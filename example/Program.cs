@@ -34,28 +34,10 @@ internal static class Program
 {
     private static int Main(string[] args)
     {
-        // The plug-in's parts, less the types whose methods Mono cannot load without WPF (the
-        // closures of InitializeApplicationWindow), and the shell's own exports.
-        var plugin = new TypeCatalog(typeof(ExpressFeatureSet).Assembly.GetTypes().Where(Loadable));
-        var catalog = new AggregateCatalog(plugin, new TypeCatalog(typeof(DocumentManager), typeof(DiscoveryManager)));
-        var host = new CompositionHost(catalog);
+        var host = CreateHost();
         var container = host.Container;
-
-        // The feature set, as the shell creates it; where WPF is missing, the instance is made
-        // without its constructor and given the state that the shell sets.
-        ExpressFeatureSet featureSet;
-        try
-        {
-            featureSet = new ExpressFeatureSet();
-        }
-        catch (Exception e)
-        {
-            Console.WriteLine("ExpressFeatureSet constructor: " + e.GetType().Name + ": " + e.Message);
-            featureSet = (ExpressFeatureSet)FormatterServices.GetUninitializedObject(typeof(ExpressFeatureSet));
-        }
-        featureSet.Host = host;
-        container.SatisfyImportsOnce(featureSet);
-        container.ComposeExportedValue<IApplicationFeatureSet>(featureSet);
+        var catalog = container.Catalog;
+        var featureSet = CreateFeatureSet(host);
 
         Console.WriteLine("== Services");
         var messageTexts = container.GetExports<NationalInstruments.CommonModel.IStringResourceProvider, IDictionary<string, object>>().ToDictionary(p => (string)p.Metadata["ResourceDictionary"], p => p.Value.Descriptions);
@@ -136,6 +118,37 @@ internal static class Program
 
     private static IEnumerable<PaletteElement> Flatten(PaletteElement element) =>
         new[] { element }.Concat((element as PaletteElementCategory)?.Children.SelectMany(Flatten) ?? Enumerable.Empty<PaletteElement>());
+
+    /// <summary>Composes the plug-in's parts and the shell's own exports.</summary>
+    internal static CompositionHost CreateHost()
+    {
+        // The plug-in's parts, less the types whose methods Mono cannot load without WPF (the
+        // closures of InitializeApplicationWindow), and the shell's own exports.
+        var plugin = new TypeCatalog(typeof(ExpressFeatureSet).Assembly.GetTypes().Where(Loadable));
+        return new CompositionHost(new AggregateCatalog(plugin, new TypeCatalog(typeof(DocumentManager), typeof(DiscoveryManager))));
+    }
+
+    /// <summary>
+    /// Creates the feature set as the shell does; where WPF is missing, the instance is made
+    /// without its constructor and given the state that the shell sets.
+    /// </summary>
+    internal static ExpressFeatureSet CreateFeatureSet(CompositionHost host)
+    {
+        ExpressFeatureSet featureSet;
+        try
+        {
+            featureSet = new ExpressFeatureSet();
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("ExpressFeatureSet constructor: " + e.GetType().Name + ": " + e.Message);
+            featureSet = (ExpressFeatureSet)FormatterServices.GetUninitializedObject(typeof(ExpressFeatureSet));
+        }
+        featureSet.Host = host;
+        host.Container.SatisfyImportsOnce(featureSet);
+        host.Container.ComposeExportedValue<IApplicationFeatureSet>(featureSet);
+        return featureSet;
+    }
 
     private static bool Loadable(Type type)
     {
