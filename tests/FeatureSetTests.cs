@@ -157,7 +157,7 @@ public class FeatureSetTests
     public void CommandHideRules()
     {
         var parameter = new BaseCommandParameter();
-        Assert.True(CanExecute(new ShellRelayCommand("NI.Documents.VitualInstrument"), parameter));
+        Assert.True(CanExecute(new ShellRelayCommand("NI.Documents.VirtualInstrument"), parameter));
         Assert.Equal("VI", parameter.LabelTitle);
         Assert.True(parameter.Visible);
         foreach (var id in new[] { "NI.Documents.TypeDefinition", TypeDefinitionCommands.OpenTypeDefinitionUniqueId, VIDocumentCommandUniqueIds.OverloadGroupCommandUniqueId, "NI.Create.SharedLibraryDefinition" })

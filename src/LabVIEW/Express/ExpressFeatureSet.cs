@@ -387,7 +387,7 @@ namespace NationalInstruments.LabVIEW.Express
             // then fall through, so the later checks and the base class still decide whether it
             // can execute.
             if (command.UniqueId != null &&  // dotsplit doesn't handle null
-                DotSplit(command.UniqueId).Equals("VitualInstrument".NotLocalized()))
+                DotSplit(command.UniqueId).Equals("VirtualInstrument".NotLocalized()))
             {
                 ((ICommandParameter)commandParameter).LabelTitle = ProductDefinitionStrings.VIDocument_MenuName;
             }
