@@ -11,7 +11,6 @@ using NationalInstruments.SourceModel;
 using System;
 using System.ComponentModel.Composition;
 using Res = NationalInstruments.LabVIEW.Express.ExpressErrors;
-using Experience = NationalInstruments.Compiler.SemanticAnalysis.BuiltInMessageCategory;
 
 namespace NationalInstruments.Compiler
 {
@@ -38,7 +37,7 @@ namespace NationalInstruments.Compiler
         /// Static fields initialize in text order, so this must stay below
         /// NodeNotSupportedInMeasure or it would be built with a null descriptor.
         /// </summary>
-        public static readonly DfirMessage NodeNotSupportedInMeasureDfirMessage = new DfirMessage(MessageSeverity.Error, Experience.DisallowedNodeError, NodeNotSupportedInMeasure);
+        public static readonly DfirMessage NodeNotSupportedInMeasureDfirMessage = new DfirMessage(MessageSeverity.Error, BuiltInMessageCategory.DisallowedNodeError, NodeNotSupportedInMeasure);
     }
 
     /// <summary>
