@@ -3,7 +3,6 @@
  * a few cases and passing every other request to the base setup service. ShowNetworkSystemsPage is
  * a get-only auto-property with no initializer, so it stays false.
  */
-using System.Windows.Media;
 using NationalInstruments.Core;
 using NationalInstruments.LabVIEW.Express;
 using NationalInstruments.LabVIEW.Express.Resources;
@@ -25,16 +24,13 @@ namespace NationalInstruments.Restricted.LabVIEW.Express.Services
                 // Images/ApplicationWelcomeImages folder of the assembly holding
                 // ExpressFeatureSet. A new retriever and picker are built on each call.
                 case LauncherApplicationSpecificImage.ApplicationHeaderImage:
-                    var type = typeof(ExpressFeatureSet);
-                    string directory = "Images/ApplicationWelcomeImages";
-                    OrderedImageRetriever DisplayInfo = new ResourceFolderImageRetriever(type, directory);
-                    ApplicationImagePicker applicationImagePicker = new ApplicationImagePicker(DisplayInfo);
+                    OrderedImageRetriever imageRetriever = new ResourceFolderImageRetriever(typeof(ExpressFeatureSet), "Images/ApplicationWelcomeImages");
+                    ApplicationImagePicker applicationImagePicker = new ApplicationImagePicker(imageRetriever);
 
                     return applicationImagePicker.Image;
                 case LauncherApplicationSpecificImage.ApplicationLogoMonochromeImage:
-                    // The bitmap loads from a fixed resource path and converts through ImageSource
-                    // to PlatformImage.
-                    return (PlatformImage)(ImageSource)ResourceHelpers.LoadBitmapImage(typeof(ExpressFeatureSet), "Images/LabVIEW Logo White Express.png");
+                    // The bitmap loads from a fixed resource path and converts to PlatformImage.
+                    return ResourceHelpers.LoadBitmapImage(typeof(ExpressFeatureSet), "Images/LabVIEW Logo White Express.png");
                 default:
                     return base.GetApplicationSpecificImage(kind);
             }
