@@ -398,9 +398,6 @@ namespace NationalInstruments.LabVIEW.Express
                 ((ICommandParameter)commandParameter).Visible = false;
             }
 
-            // Commands are compared with CommandHelpers.AreEqual here rather than by reference,
-            // unlike most of the checks below.
-            var newCommand = ShellCommands.NewDocument;
             if (command.UniqueId != null && 
                 DotSplit(command.UniqueId).Equals(LocalizationHelpers.NotLocalized("TypeDefinition")))
             {
@@ -410,8 +407,9 @@ namespace NationalInstruments.LabVIEW.Express
 
             // NewDocument is also listed in CommandsToRemove; when it reaches this method it is
             // hidden, and its enabled state depends only on whether the active project is the
-            // default one.
-            if (CommandHelpers.AreEqual(command, newCommand))
+            // default one. It is compared with CommandHelpers.AreEqual rather than by reference,
+            // unlike most of the other checks.
+            if (CommandHelpers.AreEqual(command, ShellCommands.NewDocument))
             {
                 ((BaseCommandParameter)commandParameter).Visible = false;
                 // Returns without calling the base, so the base class has no say in this command.
@@ -587,7 +585,7 @@ namespace NationalInstruments.LabVIEW.Express
                 {
                     // The box is queued on the dispatcher once the window has loaded so that it
                     // has a visible owner; its DoNotShow key lets the user suppress it later.
-                    rootWindow.Window.Loaded += (obj, sender) => rootWindow.Dispatcher.BeginInvoke(PlatformDispatcher.AsyncOperationAlwaysValid, new Action(() =>
+                    rootWindow.Window.Loaded += (sender, args) => rootWindow.Dispatcher.BeginInvoke(PlatformDispatcher.AsyncOperationAlwaysValid, new Action(() =>
                     {
                         new NIMessageBox
                         {
@@ -599,11 +597,11 @@ namespace NationalInstruments.LabVIEW.Express
                             DoNotShowKeyType = typeof(ExpressFeatureSet),
                             DoNotShowKey = "MinimumSystemRequirementsWarning".NotLocalized()
                         }.Show();
-                    }), nameof(InitializeApplicationWindow).NotLocalized());;
+                    }), nameof(InitializeApplicationWindow).NotLocalized());
                 }
             }
             
-            var launchAnyway = false;
+            var shutDownAtLaunch = false;
             var componentStatusMessageTitle = string.Empty;
             var componentStatusMessage = string.Empty;
 
@@ -623,9 +621,9 @@ namespace NationalInstruments.LabVIEW.Express
                 // Use the below logic to disable launching the app when DAQmx component specifically is not composable.
                 if (DisableLaunchIfDaqNotOperational && statusValue.CompositionStatus == ComponentCompositionStatus.RequirementsNotMet)
                 {
-                    // Despite its name, setting this flag leads to the shutdown dialog below,
-                    // using the title and message supplied by the component status.
-                    launchAnyway = true;
+                    // Setting this flag leads to the shutdown dialog below, using the title and
+                    // message supplied by the component status.
+                    shutDownAtLaunch = true;
 
                     componentStatusMessageTitle = statusValue.MessageTitle;
                     componentStatusMessage = statusValue.Message;
@@ -634,7 +632,7 @@ namespace NationalInstruments.LabVIEW.Express
             else if (!LongPathFile.Exists(LongPath.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath) + "\\AllowNoDAQHack".NotLocalized()))
             {
                 // In case there is no dependency hook to DAQmx at all.
-                launchAnyway = true;
+                shutDownAtLaunch = true;
                 // Reached when no status component was imported and no file with the name checked
                 // above sits in the directory of the executing assembly; the driver installation
                 // error text is used.
@@ -644,9 +642,9 @@ namespace NationalInstruments.LabVIEW.Express
 
             // With dialogs suppressed by automation, neither the message nor the shutdown happens,
             // so the application keeps running even if the flag was set.
-            if (!AutomationState.SuppressDialogs & launchAnyway)
+            if (!AutomationState.SuppressDialogs && shutDownAtLaunch)
             {
-                rootWindow.Window.Loaded += (obj, sender) => rootWindow.Dispatcher.BeginInvoke(PlatformDispatcher.AsyncOperationAlwaysValid, new Action(() =>
+                rootWindow.Window.Loaded += (sender, args) => rootWindow.Dispatcher.BeginInvoke(PlatformDispatcher.AsyncOperationAlwaysValid, new Action(() =>
                 {
                     new NIMessageBox
                     {
@@ -690,7 +688,7 @@ namespace NationalInstruments.LabVIEW.Express
         {
             // Uses the project's first target as the scope; a null project or a project without
             // targets yields null and reports the items as unsupported.
-            var scope =  project?.GetTargets().FirstOrDefault();
+            var scope = project?.GetTargets().FirstOrDefault();
             isSupported = scope != null; // Express doesn't have a built-in set of supported items
             return scope;
         }
